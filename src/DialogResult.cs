@@ -1,0 +1,5 @@
+public enum DialogResult
+{
+    OK = 0,
+    NO = 1,
+}
