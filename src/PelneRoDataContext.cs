@@ -11,7 +11,8 @@ public class PelneRoDataContext
     private Table<pelnero.user> _user;
     private Table<pelnero.you_figure_info> _you_figure_info;
     private Table<pelnero.you_things> _you_things;
-    string connection = string.Format("http://{0}/public/picprocess/ulinqserver/map_sql_ex.php", "dataserver.example:8080");
+    public static string HOST = "dataserver.example:8080";
+    string connection = string.Format("http://{0}/public/picprocess/ulinqserver/map_sql_ex.php", HOST);
 
     public PelneRoDataContext()
     {
@@ -131,7 +132,7 @@ public class PelneRoDataContext
                                     continue;
                                 }
 
-                                p.SetValue(_entity, TypeExtensions.ConvertSimpleType(value, p.PropertyType), null);
+                                p.SetValue(_entity, System.TypeExtensions.ConvertSimpleType(value, p.PropertyType), null);
                                 break;
                             }
                         }

@@ -134,7 +134,7 @@ public class RCVU3D : MonoBehaviour
 
             if (GUILayout.Button("穿衣服"))
             {
-
+                StartCoroutine(doAddThing());
             }
 
             if (GUILayout.Button("带头发"))

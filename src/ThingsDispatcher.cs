@@ -3,11 +3,10 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using RCVU3D.DB;
+using pelnero;
 using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
-using RCVU3D;
 
 public class ThingsDispatcher : MonoBehaviour
 {
@@ -105,7 +104,7 @@ public class ThingsDispatcher : MonoBehaviour
 	IEnumerator initialThings()
 	{
 
-		yield return StartCoroutine(you_things.GetData(things,p=>p.isDel==0));
+		yield return StartCoroutine(RCVU3D.DB.you_things.GetData(things,p=>p.isDel==0));
 		IsLoading = false;
 	}
 

@@ -1,0 +1,6 @@
+namespace Assets.RenleRa.JsonDotNetUnity.TestCases.TestModels
+{
+    public class SimpleClassObject
+    {
+    }
+}
