@@ -27,7 +27,7 @@ public static class World
     }
 
     /// <summary>Empty tables, a new app folder and a new scene, on Android unless editor.</summary>
-    public static FigureScene NewScene(bool editor = false)
+    public static FigureScene NewScene(bool editor = false, Action seed = null)
     {
         Engine.Reset();
         ThingsDispatcher.RemoveAll();
@@ -35,11 +35,13 @@ public static class World
         Sql("TRUNCATE TABLE user");
         Sql("TRUNCATE TABLE you_figure_info");
         Sql("TRUNCATE TABLE you_things");
+        if (seed != null) seed();
         Application.persistentDataPath = Path.Combine(Data, "app-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Application.persistentDataPath);
         Application.isEditor = editor;
         Application.platform = editor ? RuntimePlatform.WindowsEditor : RuntimePlatform.Android;
         FigureScene scene = FigureScene.Build();
+        Engine.Step();
         Run(() => !ThingsDispatcher.IsLoading);
         return scene;
     }
@@ -64,6 +66,30 @@ public static class World
     }
 
     public static List<string> Calls { get { return AndroidJavaObject.Calls; } }
+
+    /// <summary>What the action wrote to the console (the scripts' Debug.Log).</summary>
+    public static string Log(Action action)
+    {
+        TextWriter old = Console.Out;
+        StringWriter w = new StringWriter();
+        Console.SetOut(w);
+        try { action(); } finally { Console.SetOut(old); }
+        return w.ToString();
+    }
+
+    /// <summary>A logged-in user with the given figures (facInfo names whose .fac files exist), male first.</summary>
+    public static int Login(FigureScene scene, params string[] faces)
+    {
+        int user = User(0);
+        for (int i = 0; i < faces.Length; i++)
+        {
+            Fac(faces[i], i == 0 ? 1 : 0);
+            Figure(user, faces[i]);
+        }
+        scene.App.msg_login_net3d(UserJson(user, 0));
+        Settle(scene);
+        return user;
+    }
 
     /// <summary>Runs SQL on pelnero with @p0, @p1 … bound to the values; returns the last insert id.</summary>
     public static int Sql(string sql, params object[] values)
