@@ -28,6 +28,8 @@ public static class Program
         Application.platform = Application.isEditor ? RuntimePlatform.WindowsEditor : RuntimePlatform.Android;
 
         FigureScene scene = FigureScene.Build();
+        // Nothing in the scripts listens to the touch events: the host prints them.
+        UISystem.UISystemEvent = e => Console.WriteLine("[touch] " + e);
 
         BlockingCollection<string> input = new BlockingCollection<string>();
         new Thread(() =>

@@ -62,7 +62,6 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
-        Alpha8 = 1,
         RGB24 = 3,
         RGBA32 = 4,
     }
@@ -87,7 +86,7 @@ namespace UnityEngine
 
         public TextureFormat format { get; private set; }
 
-        private int PixelSize { get { return format == TextureFormat.RGB24 ? 3 : (format == TextureFormat.Alpha8 ? 1 : 4); } }
+        private int PixelSize { get { return format == TextureFormat.RGB24 ? 3 : 4; } }
 
         private void Resize(int w, int h)
         {
@@ -126,7 +125,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public byte[] bytes { get; internal set; }
-        public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
     }
 
     /// <summary>

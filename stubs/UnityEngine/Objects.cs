@@ -29,8 +29,6 @@ namespace UnityEngine
 
         public override int GetHashCode() { return base.GetHashCode(); }
 
-        public override string ToString() { return name; }
-
         public static void Destroy(Object obj)
         {
             if (!obj) return;
@@ -65,8 +63,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         private bool activeSelf = true;
         internal bool inScene;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, true) { }
 
@@ -190,8 +186,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() where T : Component { return gameObject.GetComponent<T>(); }
 
-        public T GetComponentInChildren<T>() where T : Component { return gameObject.GetComponentInChildren<T>(); }
-
         internal bool awoken;
         internal bool started;
 
@@ -269,28 +263,20 @@ namespace UnityEngine
     {
         public float normalizedTime;
         internal string state;
-
-        public bool IsName(string name) { return state == name; }
     }
 
     /// <summary>Keeps the state played on each layer; its normalized time rises by one each second of game time.</summary>
     public class Animator : Behaviour
     {
         private Dictionary<int, AnimatorStateInfo> layers = new Dictionary<int, AnimatorStateInfo>();
-        private Dictionary<int, float> weights = new Dictionary<int, float>();
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
             layers[layer] = new AnimatorStateInfo() { state = stateName, normalizedTime = normalizedTime };
         }
 
-        public void SetLayerWeight(int layerIndex, float weight) { weights[layerIndex] = weight; }
-
-        public float GetLayerWeight(int layerIndex)
-        {
-            float w;
-            return weights.TryGetValue(layerIndex, out w) ? w : (layerIndex == 0 ? 1f : 0f);
-        }
+        /// <summary>Nothing is animated, so a layer's weight changes nothing.</summary>
+        public void SetLayerWeight(int layerIndex, float weight) { }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -313,7 +299,6 @@ namespace UnityEngine
         {
             Animator a = (Animator)base.CloneFor(go);
             a.layers = new Dictionary<int, AnimatorStateInfo>(layers);
-            a.weights = new Dictionary<int, float>(weights);
             return a;
         }
     }

@@ -12,11 +12,9 @@ namespace UnityEngine
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
     }
 
-    public sealed class WWW : IDisposable
+    public sealed class WWW
     {
         private static readonly HttpClient client = new HttpClient();
         private readonly Task task;
@@ -93,7 +91,5 @@ namespace UnityEngine
                 failure = e.GetBaseException().Message;
             }
         }
-
-        public void Dispose() { }
     }
 }
