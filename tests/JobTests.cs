@@ -181,7 +181,7 @@ public class JobTests3
     }
 
     [Fact]
-    public void WearRefusesANameLeavingItsFolder()
+    public void WearRefusesANameLeavingItsFolderAndEndsOnAMissingBundle()
     {
         FigureScene scene = World.NewScene();
         World.Login(scene, "face");
@@ -189,6 +189,12 @@ public class JobTests3
         Assert.Contains("invalid things name", log);
         Assert.False(scene.App.isLoading);
         Assert.False(File.Exists(Path.Combine(ThingsDispatcher.THDIR, "escape.zip")));
+
+        scene.App.msg_add_things_3d(Json(14, "hat", "missing.zip"));
+        Assert.True(World.Settle(scene));
+        Assert.Equal(0, Things.childCount);
+        Assert.False(File.Exists(Path.Combine(ThingsDispatcher.THDIR, "14", "1", "missing.zip")));
+        Assert.Equal("u3dShowLoading False msg_add_things_3d", World.Calls.Last());
     }
 
     [Fact]
