@@ -20,7 +20,6 @@ public class FigureScene
     public UIButton RightButton;
     public UIWidget Panel;
     public GameObject MaleDNA, FemaleDNA, MaleRoot, FemaleRoot;
-    public effect Effect;
 
     /// <summary>Builds the scene inactive, sets the fields, then activates it so every Awake sees them.</summary>
     public static FigureScene Build()
@@ -67,8 +66,7 @@ public class FigureScene
         dna.maleRoot = s.MaleRoot;
         dna.femaleRoot = s.FemaleRoot;
 
-        s.Effect = Child(s.Root, "effect").AddComponent<effect>();
-        effect ef = s.Effect;
+        effect ef = Child(s.Root, "effect").AddComponent<effect>();
         ef.Vertexlit = vertexlit;
         ef.Dissolce = dissolve;
         ef.Glow = glow;
