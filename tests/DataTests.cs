@@ -24,16 +24,6 @@ public class DataTests
         end();
     }
 
-    static string Log(Action action)
-    {
-        TextWriter old = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try { action(); }
-        finally { Console.SetOut(old); }
-        return log.ToString();
-    }
-
     static long Count(string table, string where = "1", params object[] values)
     {
         return Convert.ToInt64(World.Scalar("SELECT COUNT(*) FROM " + table + " WHERE " + where, values));
@@ -124,7 +114,7 @@ public class DataTests
         db.user.DeleteOnSubmit(p => p.id == u3);
         db.you_things.TruncateOnSubmit();
 
-        string log = Log(() => Go(scene, db.SubmitChanges()));
+        string log = World.Log(() => Go(scene, db.SubmitChanges()));
         Assert.DoesNotContain("Error", log);
         Assert.DoesNotContain("#Database", log);
         Assert.DoesNotContain("Possiably lose data!", log);
@@ -147,7 +137,7 @@ public class DataTests
         db.user.DeleteOnSubmit(p => p.id == u);
         // Strict mode: a value longer than varchar(255) is refused.
         db.you_things.InsertOnSubmit(new you_things { thingsType = "hat", thingsName = new string('n', 300), thingsPreview = "" });
-        string log = Log(() => Go(scene, db.SubmitChanges()));
+        string log = World.Log(() => Go(scene, db.SubmitChanges()));
         Assert.Contains("#Database error2# executeFastSql error!", log);
         Assert.DoesNotContain("Exception", log); // logged by SubmitChanges, not thrown out of it
         Assert.Empty(db.user.FastInstructionSets);
@@ -156,14 +146,14 @@ public class DataTests
 
         // The queues are empty: the next submit sends only what is queued after.
         db.user.InsertOnSubmit(new user { figureId = 9 });
-        log = Log(() => Go(scene, db.SubmitChanges()));
+        log = World.Log(() => Go(scene, db.SubmitChanges()));
         Assert.DoesNotContain("#Database", log);
         Assert.Equal(1, Count("user", "figureId = 9"));
 
         World.Thing("hat", "hat.zip");
         List<you_things> things = new List<you_things>();
         World.Sql("ALTER TABLE you_things CHANGE thingsTitle thingsTitle_gone varchar(255)");
-        try { log = Log(() => Go(scene, db.you_things.GetData(things, p => p.isDel == 0))); }
+        try { log = World.Log(() => Go(scene, db.you_things.GetData(things, p => p.isDel == 0))); }
         finally { World.Sql("ALTER TABLE you_things CHANGE thingsTitle_gone thingsTitle varchar(255)"); }
         Assert.Contains("System.ArgumentException: #Database error1#", log);
         Assert.Contains("thingsTitle", log);

@@ -173,12 +173,7 @@ public class LibraryTests
 
     static string[] Logged(Action run)
     {
-        var old = Console.Out;
-        var sw = new StringWriter();
-        Console.SetOut(sw);
-        try { run(); }
-        finally { Console.SetOut(old); }
-        return sw.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+        return World.Log(run).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
     }
 
     [Fact]

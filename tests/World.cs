@@ -94,24 +94,22 @@ public static class World
     /// <summary>Runs SQL on pelnero with @p0, @p1 … bound to the values; returns the last insert id.</summary>
     public static int Sql(string sql, params object[] values)
     {
-        using (MySqlConnection c = new MySqlConnection(Connection))
-        {
-            c.Open();
-            MySqlCommand cmd = new MySqlCommand(sql, c);
-            for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
-            cmd.ExecuteNonQuery();
-            return (int)cmd.LastInsertedId;
-        }
+        return Command(sql, values, cmd => { cmd.ExecuteNonQuery(); return (int)cmd.LastInsertedId; });
     }
 
     public static object Scalar(string sql, params object[] values)
+    {
+        return Command(sql, values, cmd => cmd.ExecuteScalar());
+    }
+
+    private static T Command<T>(string sql, object[] values, Func<MySqlCommand, T> run)
     {
         using (MySqlConnection c = new MySqlConnection(Connection))
         {
             c.Open();
             MySqlCommand cmd = new MySqlCommand(sql, c);
             for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
-            return cmd.ExecuteScalar();
+            return run(cmd);
         }
     }
 
