@@ -51,8 +51,8 @@ public class DBTypeParser
 
 		DBTypeParser.typeBook["mediumint"] = new DBTypeParser.CType
 		{
-			Type = "short",
-			TypeNULL = "Nullable<short>"
+			Type = "int",
+			TypeNULL = "Nullable<int>"
 		};
 
 		DBTypeParser.typeBook["bigint"] = new DBTypeParser.CType
@@ -88,7 +88,7 @@ public class DBTypeParser
 		DBTypeParser.typeBook["datetime"] = new DBTypeParser.CType
 		{
 			Type = "DateTime",
-			TypeNULL = "DateTime"
+			TypeNULL = "Nullable<DateTime>"
 		};
 
 		DBTypeParser.typeBook["text"] = new DBTypeParser.CType

@@ -56,8 +56,7 @@ public class DNA : MonoBehaviour {
 
         // Runs before parsing so textures left unreferenced by an earlier load can be released.
         chearCache();//clear cache
-        // Both models are hidden first because displayRole later only enables one renderer and
-        // never disables the other.
+        // Both models are hidden first, so a file that fails before its first record shows neither.
         displayRole(Role.None);//hide 
         try
         {
@@ -254,9 +253,11 @@ public class DNA : MonoBehaviour {
         {
             case Role.Male:
                 skinHide(maleRoot, true);
+                skinHide(femaleRoot, false);
                 break;
             case Role.Female:
                 skinHide(femaleRoot, true);
+                skinHide(maleRoot, false);
                 break;
             case Role.None:
                 skinHide(maleRoot, false);

@@ -146,9 +146,13 @@ public class PelneRoDataContext
         }
         finally
         {
-            _user.ClearInstructionSet();
-            _you_figure_info.ClearInstructionSet();
-            _you_things.ClearInstructionSet();
+            // 请求未到达服务器时保留指令，随下次提交一起发送
+            if (string.IsNullOrEmpty(www.error))
+            {
+                _user.ClearInstructionSet();
+                _you_figure_info.ClearInstructionSet();
+                _you_things.ClearInstructionSet();
+            }
         }
     }
 }

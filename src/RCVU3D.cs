@@ -42,10 +42,13 @@ public class RCVU3D : MonoBehaviour
 
     private bool is_things_load_error;
     private bool is_things_download_finish;
+    private bool is_fac_download_finish;
+    private Exception fac_download_error;
 
     void Awake()
     {
         wcfc = new WebClient();
+        wcfc.DownloadFileCompleted += wcfc_DownloadFileCompleted;
 
         if (!Application.isEditor)
         {
@@ -290,7 +293,18 @@ public class RCVU3D : MonoBehaviour
             
             if (!File.Exists(persisten))
             {
-                wcfc.DownloadFile(onLine, persisten);
+                try
+                {
+                    wcfc.DownloadFile(onLine, persisten);
+                }
+                catch (Exception e)
+                {
+                    Debug.Log(e.Message);
+                    UpdateFigureCountLabel();
+                    UISystem.TouchEventActived = true;
+                    SDK.U3dShowLoading(false, "msg_login_net3d");
+                    yield break;
+                }
             }
 
             //加载 住用户fac
@@ -318,12 +332,10 @@ public class RCVU3D : MonoBehaviour
                 DB.user.UpdateOnSubmit(currentUser);
                 yield return StartCoroutine(DB.SubmitChanges());
             }
-            else
-            {
-                SDK.ActivateShowCam();
 
-                SDK.MainNav();
-            }
+            SDK.ActivateShowCam();
+
+            SDK.MainNav();
         }
         
         UpdateFigureCountLabel();
@@ -376,6 +388,8 @@ public class RCVU3D : MonoBehaviour
 
         string persisten = Path.Combine(Application.persistentDataPath, faceInfo + ".fac");
 
+        is_fac_download_finish = false;
+
         wcfc.DownloadFileAsync(new Uri(onLine), persisten);
 
         StartCoroutine(onCreate(faceInfo));
@@ -384,13 +398,26 @@ public class RCVU3D : MonoBehaviour
 
     IEnumerator onCreate(string faceInfo)
     {
-        while (wcfc.IsBusy) {
+        while (wcfc.IsBusy || !is_fac_download_finish) {
             yield return null;
         }
 
         SDK.U3dShowLoading(false, "msg_create_3d");
 
         string facloacl = Path.Combine(Application.persistentDataPath, faceInfo + ".fac");
+
+        //下载失败：不存储，恢复场景
+        if (fac_download_error != null)
+        {
+            Debug.Log(fac_download_error.Message);
+            if (File.Exists(facloacl)) File.Delete(facloacl);
+            UISystem.SkipButtonVisiable = false;
+            UISystem.MainPanelFade(false);
+            UISystem.TouchEventActived = true;
+            if (currentFigure != null) LoadYouFigure(currentFigure);
+            isCreating = false;
+            yield break;
+        }
 
         //加载fac到场景
         DNA.Revert(facloacl, null, () => DNA.CurrentGo.GetComponent<Animator>().SetLayerWeight(1,0));
@@ -641,6 +668,12 @@ public class RCVU3D : MonoBehaviour
         return target.StartsWith(baseDir, StringComparison.Ordinal);
     }
 
+    void wcfc_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
+    {
+        fac_download_error = e.Error;
+        is_fac_download_finish = true;
+    }
+
     void wc_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
     {
         if (e.Error != null)
@@ -811,6 +844,13 @@ public class RCVU3D : MonoBehaviour
             {
                 wc = new WebClient();
                 wc.DownloadFile(onLine, persisten);
+            }
+            catch (Exception e)
+            {
+                Debug.Log(e.Message);
+                UpdateFigureCountLabel();
+                SDK.U3dShowLoading(false, "msg_switch_role_3d");
+                return;
             }
             finally
             {

@@ -219,6 +219,7 @@ public class ThingsDispatcher : MonoBehaviour
 			if(objs.Length==0)
 			{
 				Debug.Log("load things error!");
+				bundle.Unload(false);
 				if(thingsLoaded!=null)
 				{
 					thingsLoaded(ThingsOperateEnum.Error);

@@ -155,6 +155,8 @@ public class UISystem : MonoBehaviour
             OnShotStart();
         }
         JPGEncoder encoder = new JPGEncoder(cutImage, quality);
+        // The encoder holds its own copy of the pixels, so the capture is released at once.
+        Destroy(cutImage);
         encoder.EncodeAsync(delegate()
         {
             System.IO.File.WriteAllBytes(path, encoder.GetBytes());

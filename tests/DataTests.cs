@@ -55,6 +55,10 @@ public class DataTests
         Go(scene, db.you_figure_info.GetData(quoted, p => p.ex1 == s));
         Assert.Equal(f2, quoted.Single().id);
 
+        List<you_figure_info> some = new List<you_figure_info>();
+        Go(scene, db.you_figure_info.GetData(some, p => p.id.In(f1, f3)));
+        Assert.Equal(new[] { f1, f3 }, some.Select(p => p.id).OrderBy(p => p));
+
         List<user> users = new List<user>();
         Go(scene, db.user.GetData(users, p => p.id == other));
         Assert.Equal(8, users.Single().figureId);
@@ -70,7 +74,7 @@ public class DataTests
         PelneRoDataContext db = new PelneRoDataContext();
         World.User(1);
         you_figure_info x = new you_figure_info { userId = 5, facInfo = "fx", things = "", isDel = 0 };
-        you_figure_info y = new you_figure_info { userId = 6, facInfo = "f'y", things = "3", ex1 = "e", isDel = 1 };
+        you_figure_info y = new you_figure_info { userId = 6, facInfo = "f'y\\", things = "3", ex1 = "e", isDel = 1 };
         user u = new user { figureId = 2 };
         db.you_figure_info.InsertOnSubmit(x);
         db.you_figure_info.InsertOnSubmit(y);
@@ -81,7 +85,7 @@ public class DataTests
         Assert.NotEqual(x.id, y.id);
         Assert.Equal(2, u.id);
         Assert.Equal(5, Convert.ToInt32(World.Scalar("SELECT userId FROM you_figure_info WHERE id = @p0", x.id)));
-        Assert.Equal("f'y", World.Scalar("SELECT facInfo FROM you_figure_info WHERE id = @p0 AND userId = 6 AND things = '3' AND ex1 = 'e' AND isDel = 1", y.id));
+        Assert.Equal("f'y\\", World.Scalar("SELECT facInfo FROM you_figure_info WHERE id = @p0 AND userId = 6 AND things = '3' AND ex1 = 'e' AND isDel = 1", y.id));
         Assert.Equal(2, Convert.ToInt32(World.Scalar("SELECT figureId FROM user WHERE id = @p0", u.id)));
         Assert.Equal(2, Count("you_figure_info"));
         Assert.Empty(db.you_figure_info.FastInstructionSets);
@@ -149,6 +153,15 @@ public class DataTests
         log = World.Log(() => Go(scene, db.SubmitChanges()));
         Assert.DoesNotContain("#Database", log);
         Assert.Equal(1, Count("user", "figureId = 9"));
+
+        // A submit that can't reach the gateway keeps its changes for the next one.
+        PelneRoDataContext.HOST = "127.0.0.1:1";
+        PelneRoDataContext unreachable = new PelneRoDataContext();
+        PelneRoDataContext.HOST = "127.0.0.1:" + World.Port;
+        unreachable.user.InsertOnSubmit(new user { figureId = 10 });
+        log = World.Log(() => Go(scene, unreachable.SubmitChanges()));
+        Assert.Contains("#Database error0#", log);
+        Assert.Single(unreachable.user.FastInstructionSets);
 
         World.Thing("hat", "hat.zip");
         List<you_things> things = new List<you_things>();

@@ -44,7 +44,7 @@ public class JobTests2
         scene.App.msg_login_net3d(World.UserJson(user, 7));
         Assert.True(World.Settle(scene));
         Assert.Equal(0, World.Scalar("SELECT figureId FROM user WHERE id = @p0", user));
-        Assert.DoesNotContain("changeAddNewPeopleCamera", World.Calls);
+        Assert.Contains("changeAddNewPeopleCamera", World.Calls);
 
         scene = World.NewScene();
         user = World.User(0);
@@ -53,6 +53,15 @@ public class JobTests2
         Assert.Contains("changeAddNewPeopleCamera", World.Calls);
         Assert.Contains("styleRoomGoMain", World.Calls);
         Assert.Equal("0/0", scene.FigureCount.text);
+
+        // A face that can't be downloaded ends the login with the loading hidden and touch back on.
+        scene = World.NewScene();
+        user = World.User(0);
+        World.Figure(user, "nowhere");
+        scene.App.msg_login_net3d(World.UserJson(user, 0));
+        Assert.True(World.Settle(scene));
+        Assert.Equal("u3dShowLoading False msg_login_net3d", World.Calls.Last());
+        Assert.True(UISystem.AllowSingleClick);
     }
 
     [Fact]
@@ -74,6 +83,15 @@ public class JobTests2
         int id = (int)World.Scalar("SELECT id FROM you_figure_info WHERE userId = @p0 AND facInfo = 'born'", user);
         Assert.Equal(id, World.Scalar("SELECT figureId FROM user WHERE id = @p0", user));
         Assert.Contains("figureLoadEnd {\"sex\":1,\"things\":[0,0]}", World.Calls);
+        Assert.Equal("1/1", scene.FigureCount.text);
+
+        // A face that can't be downloaded stores no figure and shows the current one again.
+        scene.App.msg_create_3d("ok nowhere.jpg");
+        Assert.True(World.Settle(scene));
+        Assert.Equal(0L, World.Scalar("SELECT COUNT(*) FROM you_figure_info WHERE facInfo = 'nowhere'"));
+        Assert.True(scene.MaleRoot.GetComponent<SkinnedMeshRenderer>().enabled);
+        Assert.False(scene.SkipButton.activeInHierarchy);
+        Assert.True(UISystem.AllowSingleClick);
         Assert.Equal("1/1", scene.FigureCount.text);
     }
 
@@ -114,6 +132,15 @@ public class JobTests2
         Assert.True(World.Settle(scene));
         Assert.Equal("1/2", scene.FigureCount.text);
         Assert.Equal(1, World.Scalar("SELECT figureId FROM user WHERE id = @p0", user));
+
+        // A figure whose face can't be downloaded ends the switch with the loading hidden.
+        World.Figure(user, "nowhere");
+        scene.App.msg_quit_and_login_3d(World.UserJson(user, 1));
+        Assert.True(World.Settle(scene));
+        scene.App.msg_switch_role_3d("0");
+        scene.App.msg_switch_role_3d("0");
+        Assert.Equal("u3dShowLoading False msg_switch_role_3d", World.Calls.Last());
+        Assert.Equal("3/3", scene.FigureCount.text);
     }
 
     [Fact]

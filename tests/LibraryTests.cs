@@ -23,6 +23,8 @@ public class LibraryTests
         Assert.Equal("sbyte", DBTypeParser.MysqlTypeToCType("tinyint", null));
         Assert.Equal("string", DBTypeParser.MysqlTypeToCType("varchar", "YES"));
         Assert.Equal("string", DBTypeParser.MysqlTypeToCType("text", "NO"));
+        Assert.Equal("int", DBTypeParser.MysqlTypeToCType("mediumint", "NO"));
+        Assert.Equal("Nullable<DateTime>", DBTypeParser.MysqlTypeToCType("datetime", "YES"));
         Assert.Throws<ArgumentException>(() => DBTypeParser.MysqlTypeToCType("INT", "NO"));
         Assert.Throws<ArgumentException>(() => DBTypeParser.MysqlTypeToCType("blob", "NO"));
     }

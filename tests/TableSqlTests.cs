@@ -1,12 +1,23 @@
 using System;
+using System.Globalization;
 using System.Linq.Expressions;
 using pelnero;
 using Xunit;
+
+/// <summary>A model with a text key and a second key.</summary>
+public class KeyPair
+{
+    [Column(IsPrimaryKey = true)] public string name { get; set; }
+    [Column(IsPrimaryKey = true)] public int n { get; set; }
+    [Column] public string note { get; set; }
+    public string ModifiedFields { get; set; }
+}
 
 public class TableSqlTests
 {
     const string Url = "http://127.0.0.1:1/x";
     int Limit { get { return 9; } }
+    static readonly int[] Ids = { 1, 2 };
 
     static string Del<T>(Expression<Func<T, bool>> e)
     {
@@ -51,7 +62,7 @@ public class TableSqlTests
         f.userId = 5;
         Assert.Equal("ex2, userId, ", f.ModifiedFields);
         t.UpdateOnSubmit(f);
-        Assert.Equal("update pelnero.you_figure_info set userId = '5',ex2 = 'o''k' where id = 7 ", t.FastInstructionSets[0].Sql);
+        Assert.Equal("update pelnero.you_figure_info set userId = '5',ex2 = 'o''k' where id = '7' ", t.FastInstructionSets[0].Sql);
     }
 
     [Fact]
@@ -63,12 +74,24 @@ public class TableSqlTests
         t.DeleteOnSubmit();
         t.TruncateOnSubmit();
         Assert.Equal(new[] {
-            "delete from pelnero.user where id = 7 ",
+            "delete from pelnero.user where id = '7' ",
             "delete from pelnero.user where (figureId =2)",
             "DELETE FROM pelnero.user",
             "TRUNCATE TABLE pelnero.user" }, t.FastInstructionSets.ConvertAll(i => i.Sql));
         t.ClearInstructionSet();
         Assert.Empty(t.FastInstructionSets);
+    }
+
+    [Fact]
+    public void KeyConditions_QuoteTextKeysAndJoinWithAnd()
+    {
+        var t = new Table<KeyPair>(Url);
+        var k = new KeyPair { name = "a' OR '1'='1\\", n = 2, note = "x\\", ModifiedFields = "note" };
+        t.DeleteOnSubmit(k);
+        t.UpdateOnSubmit(k);
+        Assert.Equal(new[] {
+            "delete from KeyPair where name = 'a'' OR ''1''=''1\\\\'  AND n = '2' ",
+            "update KeyPair set note = 'x\\\\' where name = 'a'' OR ''1''=''1\\\\'  AND n = '2' " }, t.FastInstructionSets.ConvertAll(i => i.Sql));
     }
 
     [Fact]
@@ -96,5 +119,18 @@ public class TableSqlTests
             Del<you_figure_info>(p => null == p.ex1 && p.ex2 == none));
         Assert.Equal("delete from pelnero.user where (id In (1,2,3) AND (figureId =2))",
             Del<user>(p => p.id.In(1, 2, 3) && p.figureId == 2));
+    }
+
+    [Fact]
+    public void Condition_MethodBodyArraysNegationAndCulture()
+    {
+        int[] local = { 3 };
+        Assert.Equal("delete from pelnero.user where id In (1,2)", Del<user>(p => p.id.In(Ids)));
+        Assert.Equal("delete from pelnero.user where ((figureId =2) AND (not id In (3)))", Del<user>(p => p.figureId == 2 && !p.id.In(local)));
+        Assert.Equal("delete from pelnero.user where (not (id =1))", Del<user>(p => !(p.id == 1)));
+        CultureInfo old = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { Assert.Equal("delete from pelnero.user where (id >1.5)", Del<user>(p => p.id > 1.5)); }
+        finally { CultureInfo.CurrentCulture = old; }
     }
 }

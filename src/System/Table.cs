@@ -7,6 +7,7 @@ using System;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Text;
+using System.Globalization;
 
 namespace System
 {
@@ -110,7 +111,7 @@ namespace System
                 }
                 else
                 {
-                    sets1.Add("'" + _value.ToString().Replace("'", "''") + "'");
+                    sets1.Add("'" + Convert.ToString(_value, CultureInfo.InvariantCulture).Replace("\\", "\\\\").Replace("'", "''") + "'");
                 }
 
             }
@@ -145,13 +146,13 @@ namespace System
                 if (item.Attribute.IsPrimaryKey)
                 {
                     var _value = item.Property.GetValue(entity, null);
-                    string compare = string.Format("{0} = {1} ", item.Property.Name, _value.ToString());
+                    string compare = string.Format("{0} = '{1}' ", item.Property.Name, Convert.ToString(_value, CultureInfo.InvariantCulture).Replace("\\", "\\\\").Replace("'", "''"));
                     sets.Add(compare);
                 }
             }
             if (sets.Count == 0)
                 throw new Exception("没有设置主键。");
-            var sql = string.Format("delete from {0} where {1}", tbName, string.Join("AND", sets.ToArray()));
+            var sql = string.Format("delete from {0} where {1}", tbName, string.Join(" AND ", sets.ToArray()));
             Debug.Log(sql);
             var instance = new Instruction() { Sql = sql };
             fastInstructionSets.Add(instance);
@@ -171,6 +172,10 @@ namespace System
                 var bin = (BinaryExpression)func.Body;
 
                 queryStr = string.Concat("where ", BinarExpressionProvider(bin.Left, bin.Right, bin.NodeType));
+            }
+            else
+            {
+                queryStr = string.Concat("where ", ExpressionRouter(func.Body));
             }
             var sql = string.Format("delete from {0} {1}", tbName, queryStr);
             Debug.Log(sql);
@@ -225,7 +230,7 @@ namespace System
                     if (_value is DateTime)
                         vs = "'" + ((DateTime)_value).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                     else
-                        vs = "'" + _value.ToString().Replace("'", "''") + "'";
+                        vs = "'" + Convert.ToString(_value, CultureInfo.InvariantCulture).Replace("\\", "\\\\").Replace("'", "''") + "'";
                     setValue.Add(item.Property.Name + " = " + vs);
                 }
             }
@@ -235,13 +240,13 @@ namespace System
                 if (item.Attribute.IsPrimaryKey)
                 {
                     var _value = item.Property.GetValue(entity, null);
-                    string compare = string.Format("{0} = {1} ", item.Property.Name, _value.ToString());
+                    string compare = string.Format("{0} = '{1}' ", item.Property.Name, Convert.ToString(_value, CultureInfo.InvariantCulture).Replace("\\", "\\\\").Replace("'", "''"));
                     wheredSets.Add(compare);
                 }
             }
             if (wheredSets.Count == 0)
                 throw new Exception("没有设置主键。");
-            var sql = string.Format("update {0} set {1} where {2}", tbName, string.Join(",", setValue.ToArray()), string.Join("AND", wheredSets.ToArray()));
+            var sql = string.Format("update {0} set {1} where {2}", tbName, string.Join(",", setValue.ToArray()), string.Join(" AND ", wheredSets.ToArray()));
             Debug.Log(sql);
             var instance = new Instruction() { Sql = sql };
             fastInstructionSets.Add(instance);
@@ -309,6 +314,10 @@ namespace System
             {
                 var bin = (BinaryExpression)func.Body;
                 queryStr = string.Concat("where ", BinarExpressionProvider(bin.Left, bin.Right, bin.NodeType));
+            }
+            else
+            {
+                queryStr = string.Concat("where ", ExpressionRouter(func.Body));
             }
             var sqlOrder = "select {0} from {1} {2}".FormatWith(string.Join(",", p), tableName, queryStr); //生成新sql语句，附带条件
             Debug.Log(sqlOrder);
@@ -403,11 +412,15 @@ namespace System
                         {
                             return string.Format("'{0}'", ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss"));
                         }
-                        return value.ToString();
+                        return Convert.ToString(value, CultureInfo.InvariantCulture);
                     }
                     if (value is string || value is char)
                     {
-                        return string.Format("'{0}'", (value as string).Replace("'", "''"));
+                        return string.Format("'{0}'", (value as string).Replace("\\", "\\\\").Replace("'", "''"));
+                    }
+                    if (value is IEnumerable)//数组
+                    {
+                        return string.Join(",", (value as IEnumerable).Cast<object>().Select(v => ExpressionRouter(Expression.Constant(v))).ToArray());
                     }
                 }
                 if (me.Expression.NodeType.ToString() == "Parameter")//查询条件表达式
@@ -442,11 +455,15 @@ namespace System
                             return string.Format("'{0}'", ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss"));
                         }
 
-                        return value.ToString();
+                        return Convert.ToString(value, CultureInfo.InvariantCulture);
                     }
                     if (value is string || value is char)
                     {
-                        return string.Format("'{0}'", (value as string).Replace("'", "''"));
+                        return string.Format("'{0}'", (value as string).Replace("\\", "\\\\").Replace("'", "''"));
+                    }
+                    if (value is IEnumerable)//数组
+                    {
+                        return string.Join(",", (value as IEnumerable).Cast<object>().Select(v => ExpressionRouter(Expression.Constant(v))).ToArray());
                     }
                 }
                 else//数组或其他
@@ -462,11 +479,15 @@ namespace System
                         {
                             return string.Format("'{0}'", ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss"));
                         }
-                        return value.ToString();
+                        return Convert.ToString(value, CultureInfo.InvariantCulture);
                     }
                     if (value is string || value is char)
                     {
-                        return string.Format("'{0}'", (value as string).Replace("'", "''"));
+                        return string.Format("'{0}'", (value as string).Replace("\\", "\\\\").Replace("'", "''"));
+                    }
+                    if (value is IEnumerable)//数组
+                    {
+                        return string.Join(",", (value as IEnumerable).Cast<object>().Select(v => ExpressionRouter(Expression.Constant(v))).ToArray());
                     }
                 }
             }
@@ -514,16 +535,20 @@ namespace System
                     {
                         return string.Format("'{0}'", ((DateTime)ce.Value).ToString("yyyy-MM-dd HH:mm:ss"));
                     }
-                    return ce.Value.ToString();
+                    return Convert.ToString(ce.Value, CultureInfo.InvariantCulture);
                 }
                 if (ce.Value is string || ce.Value is char)
                 {
-                    return string.Format("'{0}'", (ce.Value as string).Replace("'", "''"));
+                    return string.Format("'{0}'", (ce.Value as string).Replace("\\", "\\\\").Replace("'", "''"));
                 }
             }
             else if (exp is UnaryExpression)
             {
                 var ue = (UnaryExpression)exp;
+                if (ue.NodeType == ExpressionType.Not)
+                {
+                    return string.Format("(not {0})", ExpressionRouter(ue.Operand));
+                }
                 return ExpressionRouter(ue.Operand);
             }
             return null;
