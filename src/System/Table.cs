@@ -111,7 +111,7 @@ namespace System
                 }
                 else
                 {
-                    sets1.Add("'" + Convert.ToString(_value, CultureInfo.InvariantCulture).Replace("\\", "\\\\").Replace("'", "''") + "'");
+                    sets1.Add("'" + SqlText(_value) + "'");
                 }
 
             }
@@ -146,7 +146,7 @@ namespace System
                 if (item.Attribute.IsPrimaryKey)
                 {
                     var _value = item.Property.GetValue(entity, null);
-                    string compare = string.Format("{0} = '{1}' ", item.Property.Name, Convert.ToString(_value, CultureInfo.InvariantCulture).Replace("\\", "\\\\").Replace("'", "''"));
+                    string compare = string.Format("{0} = '{1}' ", item.Property.Name, SqlText(_value));
                     sets.Add(compare);
                 }
             }
@@ -230,7 +230,7 @@ namespace System
                     if (_value is DateTime)
                         vs = "'" + ((DateTime)_value).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                     else
-                        vs = "'" + Convert.ToString(_value, CultureInfo.InvariantCulture).Replace("\\", "\\\\").Replace("'", "''") + "'";
+                        vs = "'" + SqlText(_value) + "'";
                     setValue.Add(item.Property.Name + " = " + vs);
                 }
             }
@@ -240,7 +240,7 @@ namespace System
                 if (item.Attribute.IsPrimaryKey)
                 {
                     var _value = item.Property.GetValue(entity, null);
-                    string compare = string.Format("{0} = '{1}' ", item.Property.Name, Convert.ToString(_value, CultureInfo.InvariantCulture).Replace("\\", "\\\\").Replace("'", "''"));
+                    string compare = string.Format("{0} = '{1}' ", item.Property.Name, SqlText(_value));
                     wheredSets.Add(compare);
                 }
             }
@@ -353,6 +353,14 @@ namespace System
         }
         #endregion
 
+        /// <summary>
+        /// 值在SQL字符串中的写法：数字用固定区域格式，转义反斜杠和单引号
+        /// </summary>
+        private static string SqlText(object value)
+        {
+            return Convert.ToString(value, CultureInfo.InvariantCulture).Replace("\\", "\\\\").Replace("'", "''");
+        }
+
         #region 表达式转换
         private string BinarExpressionProvider(Expression left, Expression right, ExpressionType type)
         {
@@ -416,7 +424,7 @@ namespace System
                     }
                     if (value is string || value is char)
                     {
-                        return string.Format("'{0}'", (value as string).Replace("\\", "\\\\").Replace("'", "''"));
+                        return string.Format("'{0}'", SqlText(value));
                     }
                     if (value is IEnumerable)//数组
                     {
@@ -459,7 +467,7 @@ namespace System
                     }
                     if (value is string || value is char)
                     {
-                        return string.Format("'{0}'", (value as string).Replace("\\", "\\\\").Replace("'", "''"));
+                        return string.Format("'{0}'", SqlText(value));
                     }
                     if (value is IEnumerable)//数组
                     {
@@ -483,7 +491,7 @@ namespace System
                     }
                     if (value is string || value is char)
                     {
-                        return string.Format("'{0}'", (value as string).Replace("\\", "\\\\").Replace("'", "''"));
+                        return string.Format("'{0}'", SqlText(value));
                     }
                     if (value is IEnumerable)//数组
                     {
@@ -539,7 +547,7 @@ namespace System
                 }
                 if (ce.Value is string || ce.Value is char)
                 {
-                    return string.Format("'{0}'", (ce.Value as string).Replace("\\", "\\\\").Replace("'", "''"));
+                    return string.Format("'{0}'", SqlText(ce.Value));
                 }
             }
             else if (exp is UnaryExpression)
