@@ -55,7 +55,7 @@ public class DNA : MonoBehaviour {
         }
 
         // Runs before parsing so textures left unreferenced by an earlier load can be released.
-        chearCache();//clear cache
+        clearCache();//clear cache
         // Both models are hidden first, so a file that fails before its first record shows neither.
         displayRole(Role.None);//hide 
         try
@@ -199,7 +199,7 @@ public class DNA : MonoBehaviour {
     }
 
     //clear garbage and cache
-    void chearCache()
+    void clearCache()
     {
         GC.Collect();
         Resources.UnloadUnusedAssets();
@@ -252,16 +252,16 @@ public class DNA : MonoBehaviour {
         switch (role)
         {
             case Role.Male:
-                skinHide(maleRoot, true);
-                skinHide(femaleRoot, false);
+                skinShow(maleRoot, true);
+                skinShow(femaleRoot, false);
                 break;
             case Role.Female:
-                skinHide(femaleRoot, true);
-                skinHide(maleRoot, false);
+                skinShow(femaleRoot, true);
+                skinShow(maleRoot, false);
                 break;
             case Role.None:
-                skinHide(maleRoot, false);
-                skinHide(femaleRoot, false);
+                skinShow(maleRoot, false);
+                skinShow(femaleRoot, false);
                 break;
             default:
                 break;
@@ -271,10 +271,10 @@ public class DNA : MonoBehaviour {
     /// <summary>
     /// true enables the renderer (shows it), false disables it.
     /// </summary>
-    void skinHide(GameObject go, bool hide)
+    void skinShow(GameObject go, bool show)
     {
         SkinnedMeshRenderer skin = go.GetComponent<SkinnedMeshRenderer>();
-        skin.enabled = hide;
+        skin.enabled = show;
     }
 
     public static void HideAll()

@@ -223,9 +223,9 @@ public class RCVU3D : MonoBehaviour
         }
         else
         {
-            string pi = www.text;
+            string answer = www.text;
 
-            if (pi.Contains("error"))
+            if (answer.Contains("error"))
             {
                 //面部匹配失败
 
@@ -233,7 +233,7 @@ public class RCVU3D : MonoBehaviour
             }
             else
             {
-                msg_create_3d(pi);
+                msg_create_3d(answer);
             } 
         }
     }
@@ -289,13 +289,13 @@ public class RCVU3D : MonoBehaviour
 
             string onLine = Path.Combine(FAC_URL, currentFigure.facInfo + ".fac");
             
-            string persisten = Path.Combine(Application.persistentDataPath, currentFigure.facInfo + ".fac");
+            string persistent = Path.Combine(Application.persistentDataPath, currentFigure.facInfo + ".fac");
             
-            if (!File.Exists(persisten))
+            if (!File.Exists(persistent))
             {
                 try
                 {
-                    wcfc.DownloadFile(onLine, persisten);
+                    wcfc.DownloadFile(onLine, persistent);
                 }
                 catch (Exception e)
                 {
@@ -308,7 +308,7 @@ public class RCVU3D : MonoBehaviour
             }
 
             //加载 住用户fac
-            DNA.Revert(persisten, null, () =>
+            DNA.Revert(persistent, null, () =>
                 {
                     U3dMsg sendMsg = new U3dMsg()
                     {
@@ -386,11 +386,11 @@ public class RCVU3D : MonoBehaviour
 
         string onLine = Path.Combine(FAC_URL, faceInfo + ".fac");
 
-        string persisten = Path.Combine(Application.persistentDataPath, faceInfo + ".fac");
+        string persistent = Path.Combine(Application.persistentDataPath, faceInfo + ".fac");
 
         is_fac_download_finish = false;
 
-        wcfc.DownloadFileAsync(new Uri(onLine), persisten);
+        wcfc.DownloadFileAsync(new Uri(onLine), persistent);
 
         StartCoroutine(onCreate(faceInfo));
 
@@ -404,13 +404,13 @@ public class RCVU3D : MonoBehaviour
 
         SDK.U3dShowLoading(false, "msg_create_3d");
 
-        string facloacl = Path.Combine(Application.persistentDataPath, faceInfo + ".fac");
+        string facLocal = Path.Combine(Application.persistentDataPath, faceInfo + ".fac");
 
         //下载失败：不存储，恢复场景
         if (fac_download_error != null)
         {
             Debug.Log(fac_download_error.Message);
-            if (File.Exists(facloacl)) File.Delete(facloacl);
+            if (File.Exists(facLocal)) File.Delete(facLocal);
             UISystem.SkipButtonVisiable = false;
             UISystem.MainPanelFade(false);
             UISystem.TouchEventActived = true;
@@ -420,7 +420,7 @@ public class RCVU3D : MonoBehaviour
         }
 
         //加载fac到场景
-        DNA.Revert(facloacl, null, () => DNA.CurrentGo.GetComponent<Animator>().SetLayerWeight(1,0));
+        DNA.Revert(facLocal, null, () => DNA.CurrentGo.GetComponent<Animator>().SetLayerWeight(1,0));
 
         //等待换装完毕～
         yield return StartCoroutine(ef.Play(DNA.CurrentSex, DNA.CurrentTex));
@@ -834,16 +834,16 @@ public class RCVU3D : MonoBehaviour
 
         string onLine = Path.Combine(FAC_URL, figure.facInfo + ".fac");
 
-        string persisten = Path.Combine(Application.persistentDataPath, figure.facInfo + ".fac");
+        string persistent = Path.Combine(Application.persistentDataPath, figure.facInfo + ".fac");
 
-        if (!File.Exists(persisten))
+        if (!File.Exists(persistent))
         {
             WebClient wc = null;
 
             try
             {
                 wc = new WebClient();
-                wc.DownloadFile(onLine, persisten);
+                wc.DownloadFile(onLine, persistent);
             }
             catch (Exception e)
             {
@@ -858,7 +858,7 @@ public class RCVU3D : MonoBehaviour
             }
         }
 
-        DNA.Revert(persisten, null, () =>
+        DNA.Revert(persistent, null, () =>
         {
             U3dMsg sendMsg = new U3dMsg()
             {

@@ -39,7 +39,7 @@ public class ThingsDispatcher : MonoBehaviour
 		}
 	}
 	
-	private static Dictionary<you_things,ModifyObject> sortedElements = new Dictionary<you_things, ModifyObject>();
+	private static Dictionary<you_things,ModifyObject> loadedElements = new Dictionary<you_things, ModifyObject>();
 	private static Dictionary<you_things,GameObject> currentConfiguration = new Dictionary<you_things, GameObject>();
 	public static string THDIR
 	{
@@ -148,9 +148,9 @@ public class ThingsDispatcher : MonoBehaviour
 			isChange = true;
 		}
 
-		// sortedElements caches the loaded template and its vertex data per item, so each bundle
+		// loadedElements caches the loaded template and its vertex data per item, so each bundle
 		// is downloaded and parsed once per session.
-		if(!sortedElements.ContainsKey(thing))
+		if(!loadedElements.ContainsKey(thing))
 		{
 			string current_thing_dir = Path.Combine(THDIR,thing.id+"");
 			if(!Directory.Exists(current_thing_dir))
@@ -228,7 +228,7 @@ public class ThingsDispatcher : MonoBehaviour
 			}
 
 			GameObject template = objs[0] as GameObject;
-			sortedElements[thing] = new ModifyObject(){gameObject = template};
+			loadedElements[thing] = new ModifyObject(){gameObject = template};
 		
 			// Each record in "bin" is: int index, three floats position, float intensity, int
 			// AtFace, an int count of int indices, then an int count of weights of four floats
@@ -273,27 +273,27 @@ public class ThingsDispatcher : MonoBehaviour
 						}
 					}
 				}
-				sortedElements[thing].Vertices = Vertices;
+				loadedElements[thing].Vertices = Vertices;
 			}
 			// Unloading with false frees the bundle but keeps the loaded template alive for later
 			// Instantiate calls.
 			bundle.Unload(false);
 		}
 
-		GameObject current = Instantiate(sortedElements[thing].gameObject) as GameObject;
+		GameObject current = Instantiate(loadedElements[thing].gameObject) as GameObject;
 
 		SkinnedMeshRenderer currentRender = current.GetComponentInChildren<SkinnedMeshRenderer>();
 		// The item's own renderer stays hidden because InspectConfigurationEx draws it through the
 		// combined mesh.
 		currentRender.enabled = false;
-		if(sortedElements[thing].Vertices!=null)
+		if(loadedElements[thing].Vertices!=null)
 		{
 			SkinnedMeshRenderer sm = current.GetComponentInChildren<SkinnedMeshRenderer>();
 			Mesh sharedMesh = sm.sharedMesh;
 
 			Dictionary<Vector3,Vector3> modifies = DNA.ModifyVertices;
 			Vector3[] tmp = sharedMesh.vertices;
-			sortedElements[thing].Vertices.ForEach(p=>
+			loadedElements[thing].Vertices.ForEach(p=>
 			{
 				// A non-empty weight list must hold at least three entries, and each RefPosition
 				// must be a key in DNA.ModifyVertices, or this throws.
@@ -329,10 +329,10 @@ public class ThingsDispatcher : MonoBehaviour
 							Vector3 from = (p.Position-face3.Center).normalized;
 							Vector3 to = (tmp[v]-face3.Center).normalized;
 							
-							float done1 = Vector3.Dot(from,face3.Normal);
-							float done2 = Vector3.Dot(to,face3.Normal);
-							float done = done1*done2;
-							if(done < 0)
+							float fromSide = Vector3.Dot(from,face3.Normal);
+							float toSide = Vector3.Dot(to,face3.Normal);
+							float side = fromSide*toSide;
+							if(side < 0)
 							{
 								tmp[v]= p.Position+(d1+d2+d3)*p.Intensity;
 							}
@@ -389,24 +389,24 @@ public class ThingsDispatcher : MonoBehaviour
 			DNA.CurrentGo.GetComponent<Animator>().SetLayerWeight(1,0);
 		}
 
-		List<string> bInfo = new List<string>();
+		List<string> hiddenParts = new List<string>();
 		foreach(you_things key in currentConfiguration.Keys)
 		{
 			if(!string.IsNullOrEmpty(key.againstBodyInfo))
 			{
 				// againstBodyInfo is a '|'-separated list; entries from all worn items are merged
 				// and duplicates removed before combining.
-				string[] bbodys = key.againstBodyInfo.Split('|');
-				bInfo.AddRange(bbodys);
+				string[] bodyParts = key.againstBodyInfo.Split('|');
+				hiddenParts.AddRange(bodyParts);
 			}
 		}
 
-		List<GameObject> tmps = new List<GameObject>();
+		List<GameObject> parts = new List<GameObject>();
 		// The body comes first, followed by the worn items.
-		tmps.Add(DNA.CurrentDNA);
-		tmps.AddRange(currentConfiguration.Values);
+		parts.Add(DNA.CurrentDNA);
+		parts.AddRange(currentConfiguration.Values);
 
-		SkinnedMeshCombiner.CombineMeshes(DNA.CurrentGo.GetComponent<SkinnedMeshRenderer>(),bInfo.Distinct().ToArray(),tmps.ToArray());
+		SkinnedMeshCombiner.CombineMeshes(DNA.CurrentGo.GetComponent<SkinnedMeshRenderer>(),hiddenParts.Distinct().ToArray(),parts.ToArray());
 		yield return null;
 
 	}

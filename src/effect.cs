@@ -144,11 +144,11 @@ public class effect : MonoBehaviour
         mat_bodyL.SetTexture("_Texture", tex_BodyL);
         start = true;
 
-        PalyBirthAnimator(sex);
+        PlayBirthAnimator(sex);
         
     }
 
-    void PalyBirthAnimator(float ismale)
+    void PlayBirthAnimator(float sex)
     {
         camera_ani.GetComponent<CameraMove>().enabled = false;
 

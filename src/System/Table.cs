@@ -87,8 +87,8 @@ namespace System
         {
             var tbName = this.TbName;
             var pils = this.PropertyListMap;
-            var sets = new List<string>();
-            var sets1 = new List<string>();
+            var columns = new List<string>();
+            var values = new List<string>();
             foreach (var item in pils)
             {
                 if (item.Attribute.IsDbGenerated)
@@ -104,18 +104,18 @@ namespace System
                         throw new ArgumentException(exText);
                     }
                 }
-                sets.Add(item.Property.Name);
+                columns.Add(item.Property.Name);
                 if (_value is DateTime)
                 {
-                    sets1.Add("'" + ((DateTime)_value).ToString("yyyy-MM-dd HH:mm:ss") + "'");
+                    values.Add("'" + ((DateTime)_value).ToString("yyyy-MM-dd HH:mm:ss") + "'");
                 }
                 else
                 {
-                    sets1.Add("'" + SqlText(_value) + "'");
+                    values.Add("'" + SqlText(_value) + "'");
                 }
 
             }
-            var sql = string.Format("insert into {0} ({1}) values ({2})", tbName, string.Join(",", sets.ToArray()), string.Join(",", sets1.ToArray()));
+            var sql = string.Format("insert into {0} ({1}) values ({2})", tbName, string.Join(",", columns.ToArray()), string.Join(",", values.ToArray()));
             Debug.Log(sql);
             var instance = new Instruction() { Sql = sql, entity = entity };
             fastInstructionSets.Add(instance);
@@ -171,7 +171,7 @@ namespace System
             {
                 var bin = (BinaryExpression)func.Body;
 
-                queryStr = string.Concat("where ", BinarExpressionProvider(bin.Left, bin.Right, bin.NodeType));
+                queryStr = string.Concat("where ", BinaryExpressionProvider(bin.Left, bin.Right, bin.NodeType));
             }
             else
             {
@@ -206,7 +206,7 @@ namespace System
             var tbName = this.TbName;
             var pils = this.PropertyListMap;
             var setValue = new List<string>();
-            var wheredSets = new List<string>();
+            var whereSets = new List<string>();
             var _pi = entity.GetType().GetProperty("ModifiedFields");
             string modifiedFields = _pi.GetValue(entity, null) as string;
             foreach (var item in pils)
@@ -241,12 +241,12 @@ namespace System
                 {
                     var _value = item.Property.GetValue(entity, null);
                     string compare = string.Format("{0} = '{1}' ", item.Property.Name, SqlText(_value));
-                    wheredSets.Add(compare);
+                    whereSets.Add(compare);
                 }
             }
-            if (wheredSets.Count == 0)
+            if (whereSets.Count == 0)
                 throw new Exception("没有设置主键。");
-            var sql = string.Format("update {0} set {1} where {2}", tbName, string.Join(",", setValue.ToArray()), string.Join(" AND ", wheredSets.ToArray()));
+            var sql = string.Format("update {0} set {1} where {2}", tbName, string.Join(",", setValue.ToArray()), string.Join(" AND ", whereSets.ToArray()));
             Debug.Log(sql);
             var instance = new Instruction() { Sql = sql };
             fastInstructionSets.Add(instance);
@@ -313,7 +313,7 @@ namespace System
             if (func.Body is BinaryExpression)
             {
                 var bin = (BinaryExpression)func.Body;
-                queryStr = string.Concat("where ", BinarExpressionProvider(bin.Left, bin.Right, bin.NodeType));
+                queryStr = string.Concat("where ", BinaryExpressionProvider(bin.Left, bin.Right, bin.NodeType));
             }
             else
             {
@@ -362,7 +362,7 @@ namespace System
         }
 
         #region 表达式转换
-        private string BinarExpressionProvider(Expression left, Expression right, ExpressionType type)
+        private string BinaryExpressionProvider(Expression left, Expression right, ExpressionType type)
         {
             string sb = "(";
             //先处理左边
@@ -402,7 +402,7 @@ namespace System
             if (exp is BinaryExpression)
             {
                 BinaryExpression bin = (BinaryExpression)exp;
-                return BinarExpressionProvider(bin.Left, bin.Right, bin.NodeType);
+                return BinaryExpressionProvider(bin.Left, bin.Right, bin.NodeType);
             }
             else if (exp is MemberExpression)
             {
