@@ -280,7 +280,7 @@ namespace System
                 throw new ArgumentException(dbError);
             }
             var jsonResult = result.text;
-            var response = JsonConvert.DeserializeObject<Foo<T>>(jsonResult); // 转换为相应实体
+            var response = JsonConvert.DeserializeObject<QueryResponse<T>>(jsonResult); // 转换为相应实体
             if (response.Status == "1")
             {
                 response.Results.ForEach(p =>
@@ -334,7 +334,7 @@ namespace System
                 throw new ArgumentException(dbError);
             }
             var jsonResult = result.text;
-            var response = JsonConvert.DeserializeObject<Foo<T>>(jsonResult); // 转换为相应实体
+            var response = JsonConvert.DeserializeObject<QueryResponse<T>>(jsonResult); // 转换为相应实体
             if (response.Status == "1")
             {
                 response.Results.ForEach(t =>

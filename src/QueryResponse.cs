@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Response envelope. Results stays null unless assigned or filled by deserialization.
 /// </summary>
-public class Foo<T>
+public class QueryResponse<T>
 {
     public string Status { get; set; }
     public List<T> Results { get; set; }
