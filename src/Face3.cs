@@ -128,7 +128,6 @@ public class Face3
         float proj = Vector3.Dot(PA, this.Normal);
 
         // Moves only 80% of the way to the plane: a point 1 unit above ends 0.2 above.
-        Vector3 position = pt - proj * this.Normal * 0.8f;
-        return position; 
+        return pt - proj * this.Normal * 0.8f;
     }
 }

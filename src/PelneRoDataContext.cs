@@ -68,11 +68,10 @@ public class PelneRoDataContext
         string sql = string.Join("&", sqlArr.ToArray());
 
         // 发送指令到服务器
-        string phpUrl = connection;
         WWWForm form = new WWWForm();
         form.AddField("intent", "ExecuteFastSql");
         form.AddField("sqlOrder", sql);
-        WWW www = new WWW(phpUrl, form);
+        WWW www = new WWW(connection, form);
         yield return www;
 
         // 接受服务端返回

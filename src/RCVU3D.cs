@@ -556,15 +556,11 @@ public class RCVU3D : MonoBehaviour
 
             if (index > 0)
             {
-                you_figure_info tt = figures[index - 1];
-
-                return tt;                
+                return figures[index - 1];
             }
             else if (index ==0)
             {
-                you_figure_info tt = figures[index + 1];
-
-                return tt;
+                return figures[index + 1];
             }
         }
 

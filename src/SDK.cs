@@ -128,8 +128,7 @@ public class SDK
 #if UNITY_ANDROID
 		AndroidJavaClass activityClass = new AndroidJavaClass( "com.unity3d.player.UnityPlayer" );
 		AndroidJavaObject activity = activityClass.GetStatic<AndroidJavaObject>( "currentActivity" );
-		int status = (int)activity.Call<int>("getTitleStatus");
-		return status;
+		return activity.Call<int>("getTitleStatus");
 #else
 		return 0;
 #endif

@@ -199,7 +199,7 @@ public class UISystem : MonoBehaviour
         {
             // Only an alpha of exactly 1 counts as visible, so a panel partway through a fade
             // reads as hidden.
-            return scope.mPanel.alpha == 1 ? true : false;
+            return scope.mPanel.alpha == 1;
         }
         set
         {

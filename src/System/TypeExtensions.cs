@@ -60,22 +60,18 @@ namespace System
             {
                 value = value == "VALUESTREMPTY" ? string.Empty : value;
 
-                object result = value;
                 // Nullable<> targets convert to their underlying type. Any other generic type
                 // falls through to the throw below.
                 if (!destinationType.IsGenericType)
                 {
-
-                    var objResult = Convert.ChangeType(result, destinationType);
-                    return objResult;
+                    return Convert.ChangeType(value, destinationType);
                 }
                 else
                 {
                     Type genericTypeDefinition = destinationType.GetGenericTypeDefinition();
                     if (genericTypeDefinition == typeof(Nullable<>))
                     {
-                        var objResult = Convert.ChangeType(result, Nullable.GetUnderlyingType(destinationType));
-                        return objResult;
+                        return Convert.ChangeType(value, Nullable.GetUnderlyingType(destinationType));
                     }
                 }
             }

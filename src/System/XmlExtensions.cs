@@ -35,8 +35,7 @@ namespace System
             using (Stream stream = new MemoryStream(UTF8Encoding.UTF8.GetBytes(xmlString)))
             using (XmlReader reader = XmlReader.Create(stream))
             {
-                object o = szr.Deserialize(reader);
-                t = (T)o;
+                t = (T)szr.Deserialize(reader);
             }
             return t;
 

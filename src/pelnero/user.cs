@@ -2,7 +2,6 @@ namespace pelnero
 {
 	using System;
 	using System.Linq.Expressions;
-	using System;
 
 	[Table(Name="user", Schema="pelnero")]
 	public class user : IUNotifyPropertyChanging, IUNotifyPropertyChanged

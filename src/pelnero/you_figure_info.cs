@@ -2,7 +2,6 @@ namespace pelnero
 {
 	using System;
 	using System.Linq.Expressions;
-	using System;
 
 	[Table(Name="you_figure_info", Schema="pelnero")]
 	public class you_figure_info : IUNotifyPropertyChanging, IUNotifyPropertyChanged

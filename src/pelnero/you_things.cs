@@ -2,7 +2,6 @@ namespace pelnero
 {
 	using System;
 	using System.Linq.Expressions;
-	using System;
 
 	[Table(Name="you_things", Schema="pelnero")]
 	public class you_things : IUNotifyPropertyChanging, IUNotifyPropertyChanged
