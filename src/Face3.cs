@@ -93,12 +93,12 @@ public class Face3
         return Vector3.Dot(v1, v2) >= 0;
     }
 
-    public bool ContainsPoint2(Vector3 point)
+    public bool ContainsPointBySides(Vector3 point)
     {
         return SameSide(_a, _b, _c, point) && SameSide(_b, _c, _a, point) && SameSide(_c, _a, _b, point);
     }
 
-    public bool ContainsPoint3(Vector3 point)
+    public bool ContainsPointByAngles(Vector3 point)
     {
         if (point == _a || point == _b || point == _c)
         {

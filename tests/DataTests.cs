@@ -1,4 +1,4 @@
-// The data job as the scripts drive it: a PelneRoDataContext's tables run as coroutines on the app,
+// The data layer as the scripts drive it: a PelneRoDataContext's tables run as coroutines on the app,
 // through the gateway stand-in (stubs/Server) on MariaDB.
 using System;
 using System.Collections;

@@ -130,14 +130,14 @@ public class LibraryTests
         Assert.False(f.ContainsPoint(outside));
         Assert.False(flat.ContainsPoint(new Vector3(1, 0, 0)));
 
-        Assert.True(f.ContainsPoint2(inside));
-        Assert.True(f.ContainsPoint2(edge));
-        Assert.False(f.ContainsPoint2(outside));
+        Assert.True(f.ContainsPointBySides(inside));
+        Assert.True(f.ContainsPointBySides(edge));
+        Assert.False(f.ContainsPointBySides(outside));
 
-        Assert.True(f.ContainsPoint3(f.B));
-        Assert.True(f.ContainsPoint3(inside));
-        Assert.False(f.ContainsPoint3(outside));
-        Assert.False(f.ContainsPoint3(new Vector3(0.25f, 0.25f, 5)));
+        Assert.True(f.ContainsPointByAngles(f.B));
+        Assert.True(f.ContainsPointByAngles(inside));
+        Assert.False(f.ContainsPointByAngles(outside));
+        Assert.False(f.ContainsPointByAngles(new Vector3(0.25f, 0.25f, 5)));
 
         Assert.True(f.ProjectFromPoint(new Vector3(0.2f, 0.2f, 1)) == new Vector3(0.2f, 0.2f, 0.2f));
         Assert.Equal(2f, f.CenterToPoint(new Vector3(1 / 3f, 1 / 3f, 2)), 4);

@@ -1,5 +1,5 @@
 // The tests' host: the servers of stubs/Server started in-process on MariaDB, the example's scene,
-// frames stepped until a result, and the data (rows, .fac files, bundles) the jobs read.
+// frames stepped until a result, and the data (rows, .fac files, bundles) the scripts read.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,11 +1,11 @@
-// One short test a job of the app, driven as the app and the user drive it: messages and input into the
+// The app's tasks, driven as the app and the user drive them: messages and input into the
 // example's scene, the servers of stubs/Server on MariaDB behind it.
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class JobTests
+public class LoginTests
 {
     [Fact]
     public void LoginLoadsTheCurrentFigureAndItsThings()
@@ -34,7 +34,7 @@ public class JobTests
     }
 }
 
-public class JobTests2
+public class FigureTests
 {
     [Fact]
     public void LoginWithoutFiguresAsksForANewOneOrRepairsFigureId()
@@ -165,7 +165,7 @@ public class JobTests2
     }
 }
 
-public class JobTests3
+public class ThingsAndInterfaceTests
 {
     private static string Json(int id, string type, string name, string againstBodyInfo = null)
     {
